@@ -77,7 +77,7 @@ namespace NormeVia
 								FileStream FileWrite=null;
 								try
 								{
-									FileWrite = File.OpenWrite( ActFile );
+									FileWrite = File.Create( ActFile );
 									FileWrite.Close();
 								}
 								catch( IOException )

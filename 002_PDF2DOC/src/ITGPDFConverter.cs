@@ -208,7 +208,7 @@ namespace PDF2DOC
             // 
             this.MainMenuActivate.Name = "MainMenuActivate";
             this.MainMenuActivate.Size = new System.Drawing.Size(101, 20);
-            this.MainMenuActivate.Text = "&Ativate Product";
+            this.MainMenuActivate.Text = "&Activate Product";
             this.MainMenuActivate.Click += new System.EventHandler(this.MainMenuActivate_Click);
             // 
             // groupFileList
@@ -728,7 +728,7 @@ namespace PDF2DOC
             }
             else
             {
-                this.btnProcess.Text = "Start Coverting Process";
+                this.btnProcess.Text = "Start Converting Process";
                 MainMenuProcess.Text = "Start Converting &Process";
                 this.groupSettings.Enabled = this.MainMenuSelect.Enabled = this.btnSelect.Enabled = this.btnAdd.Enabled = MainMenuAdd.Enabled = true;
 
