@@ -23,7 +23,7 @@ namespace PDF2DOC.Tests
 
                 Assert.Equal("About LORVAREN PDF Converter", boxes.Single().Text);
                 Assert.Equal(new[] { "LORVAREN PDF Converter", "Version " + typeof(ITGPDFConverter).Assembly.GetName().Version }, shown);
-                Assert.True(boxes.Single().IsDisposed || !boxes.Single().Visible);
+                Assert.False(boxes.Single().Visible);
             }
         }
     }

@@ -44,7 +44,7 @@ namespace PDF2DOC.Tests
 
             Assert.Equal("INVALID ACTIVATION CODE", runNormeVia("ITGPDF", Convert.ToBase64String(Encoding.ASCII.GetBytes(file))).Trim());
             Assert.Equal(0, new FileInfo(file).Length);
-            Assert.Contains(server.Received, line => line.StartsWith("DATA: BACKUP ITGPDF REFUSED NATIVE CSS "));
+            PumpUntil(() => server.Received.Any(line => line.StartsWith("DATA: BACKUP ITGPDF REFUSED NATIVE CSS ")));
 
             Assert.Equal("Incorrect Parameter", runNormeVia("ITGPDF"));
         }
@@ -55,7 +55,7 @@ namespace PDF2DOC.Tests
             writeActivationFile(ActivationFile, "STARTUP");
             using (ITGPDFConverter converter = OpenConverter())
             {
-                Assert.Contains(server.Received, line => line.StartsWith("DATA: BACKUP ITGPDF STARTUP NATIVE"));
+                PumpUntil(() => server.Received.Any(line => line.StartsWith("DATA: BACKUP ITGPDF STARTUP NATIVE")));
                 Assert.False(Field<evviLio.ITGAS>(converter, "itgas").IsActivated);
                 ToolStripMenuItem activate = Field<ToolStripMenuItem>(converter, "MainMenuActivate");
                 Assert.True(activate.Enabled);
