@@ -90,7 +90,7 @@ namespace PDF2DOC.Tests
         public void StopEndsAStartUpCheckThatGetsNoAnswer()
         {
             // A server that takes the request and never answers.
-            TcpListener silent = new TcpListener(IPAddress.Loopback, ActivationServer.FreePort());
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
             silent.Start();
             string proxy = Environment.GetEnvironmentVariable("http_proxy");
             Environment.SetEnvironmentVariable("http_proxy", "http://" + silent.LocalEndpoint);

@@ -24,14 +24,13 @@ namespace PDF2DOC.Tests
     /// </summary>
     public class ActivationServer : IDisposable
     {
-        public static readonly string Stubs = findStubs(AppDomain.CurrentDomain.BaseDirectory);
         private Process server;
         private List<string> received = new List<string>();
 
         public ActivationServer()
         {
             int port = FreePort();
-            ProcessStartInfo info = new ProcessStartInfo("python3", "-u \"" + Path.Combine(Stubs, "activation_server.py") + "\" " + port);
+            ProcessStartInfo info = new ProcessStartInfo("python3", "-u \"" + Path.Combine(findStubs(AppDomain.CurrentDomain.BaseDirectory), "activation_server.py") + "\" " + port);
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
@@ -48,7 +47,7 @@ namespace PDF2DOC.Tests
             get { lock (received) return received.ToArray(); }
         }
 
-        public static int FreePort()
+        private static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
