@@ -635,8 +635,8 @@ namespace PDF2DOC
             if (OpenFolderDlg.ShowDialog() == DialogResult.OK)
             {
                 labelOutput.Text = "Output Directory: " + OpenFolderDlg.SelectedPath;
-                // The && binds to the first operand only, so the result needs a non-empty list
-                // together with the first checkbox, or any of the others.
+                // | binds tighter than &&, so the result needs a non-empty list and at least one
+                // checked format.
                 btnProcess.Enabled = fileList.Items.Count > 0 && checkDOC.Checked | checkHTML.Checked |
                     checkRTF.Checked | checkTXT.Checked | checkXML.Checked | checkEPS.Checked | checkJPG.Checked |
                     checkPNG.Checked | checkTIFF.Checked;
