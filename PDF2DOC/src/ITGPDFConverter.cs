@@ -831,49 +831,49 @@ namespace PDF2DOC
                             // The exports go through the document's JavaScript object. saveAs is
                             // called late-bound by name, with a target path and a conversion ID.
                             object objJSO = cAcroPDDoc.GetJSObject();
-                            Type doc = objJSO.GetType();
+                            Type jsoType = objJSO.GetType();
 
                             if (checkDOC.Checked)
                             {
                                 // Text formats are written straight into the output folder, named
                                 // after the source file with the new extension.
-                                string pdDestfPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".doc";
+                                string destPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".doc";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.doc" });
+                                                new object[] { destPath, "com.adobe.acrobat.doc" });
                             }
                             if (checkHTML.Checked)
                             {
-                                string pdDestfPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".html";
+                                string destPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".html";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.html-4-01-css-1-00" });
+                                                new object[] { destPath, "com.adobe.acrobat.html-4-01-css-1-00" });
                             }
                             if (checkRTF.Checked)
                             {
-                                string pdDestfPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".rtf";
+                                string destPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".rtf";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.rtf" });
+                                                new object[] { destPath, "com.adobe.acrobat.rtf" });
                             }
                             if (checkTXT.Checked)
                             {
-                                string pdDestfPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".txt";
+                                string destPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".txt";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.plain-text" });
+                                                new object[] { destPath, "com.adobe.acrobat.plain-text" });
                             }
                             if (checkEPS.Checked)
                             {
@@ -884,23 +884,23 @@ namespace PDF2DOC
                                 if (!Directory.Exists(dirPath))
                                     Directory.CreateDirectory(dirPath);
 
-                                string pdDestfPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".eps";
+                                string destPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".eps";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.eps" });                                
+                                                new object[] { destPath, "com.adobe.acrobat.eps" });                                
                             }
                             if (checkXML.Checked)
                             {
-                                string pdDestfPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".xml";
+                                string destPath = this.OpenFolderDlg.SelectedPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".xml";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.xml-1-00" });
+                                                new object[] { destPath, "com.adobe.acrobat.xml-1-00" });
                             }
                             if (checkJPG.Checked)
                             {
@@ -909,13 +909,13 @@ namespace PDF2DOC
                                 if (!Directory.Exists(dirPath))
                                     Directory.CreateDirectory(dirPath);
 
-                                string pdDestfPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".jpg";
+                                string destPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".jpg";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.jpeg" });
+                                                new object[] { destPath, "com.adobe.acrobat.jpeg" });
                             }
                             if (checkPNG.Checked)
                             {
@@ -924,13 +924,13 @@ namespace PDF2DOC
                                 if (!Directory.Exists(dirPath))
                                     Directory.CreateDirectory(dirPath);
 
-                                string pdDestfPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".png";
+                                string destPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".png";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.png" });
+                                                new object[] { destPath, "com.adobe.acrobat.png" });
                             }
                             if (checkTIFF.Checked)
                             {
@@ -939,13 +939,13 @@ namespace PDF2DOC
                                 if (!Directory.Exists(dirPath))
                                     Directory.CreateDirectory(dirPath);
 
-                                string pdDestfPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".tiff";
+                                string destPath = dirPath + "\\" + Path.GetFileNameWithoutExtension(this.getFilePath(i)) + ".tiff";
 
-                                doc.InvokeMember("saveAs",
+                                jsoType.InvokeMember("saveAs",
                                                 BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public,
                                                 null,
                                                 objJSO,
-                                                new object[] { pdDestfPath, "com.adobe.acrobat.tiff" });
+                                                new object[] { destPath, "com.adobe.acrobat.tiff" });
                             }
 
                             // The document is closed once all checked formats have been written.
