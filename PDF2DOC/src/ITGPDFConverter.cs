@@ -520,6 +520,15 @@ namespace PDF2DOC
         {
             // Stops the activation helper when the window closes, whichever way it is closed.
             itgas.Stop();
+
+            // A running worker is aborted like Stop does. Its abort handler still updates its row
+            // through Invoke, so messages are pumped until it has ended and the form goes after it.
+            if (convertThread != null && convertThread.IsAlive)
+            {
+                convertThread.Abort();
+                while (!convertThread.Join(100))
+                    Application.DoEvents();
+            }
         }
 
         private void btnAdd_Click(object sender, EventArgs e)
@@ -654,6 +663,8 @@ namespace PDF2DOC
                 MainMenuProcess.Text = "Stop Converting &Process";
                 btnProcess.Text = "Stop Converting Process";
                 groupSettings.Enabled = MainMenuSelect.Enabled = btnSelect.Enabled = btnAdd.Enabled = MainMenuAdd.Enabled = false;
+                // No row may be removed from under the worker. enableButtons turns Remove back on.
+                btnRemove.Enabled = MainMenuRemove.Enabled = false;
 
                 // Any earlier worker still alive is aborted before a new one starts, so only one
                 // worker runs at a time.
@@ -982,7 +993,7 @@ namespace PDF2DOC
                 }                
             }
 
-            // Runs after the loop however it ended, including a trial stop or an abort.
+            // Runs after the loop ends or stops at the trial limit. An abort ends the thread in its catch.
             this.enableButtons();
 
             // Without activation, the page-limit notice appears after every run.
@@ -1010,6 +1021,7 @@ namespace PDF2DOC
         {
             LORVARENPhotoResizer.LORVARENAboutBox about = new LORVARENPhotoResizer.LORVARENAboutBox();
             about.ShowDialog();
+            about.Dispose();
         }
     }
 }

@@ -92,9 +92,14 @@ namespace PDF2DOC.Tests
             string[] files = Enumerable.Range(1, 9).Select(n => MakePdf(input, n + ".pdf", 60)).ToArray();
             using (ITGPDFConverter converter = prepare(files, "checkTXT"))
             {
+                ListView list = Field<ListView>(converter, "fileList");
+                list.Items[8].Checked = true;
                 Button start = Field<Button>(converter, "btnProcess");
                 start.PerformClick();
                 PumpUntil(() => Status(converter, 1) == "processing");
+                // Remove is off for the run, so no row goes from under the worker.
+                Field<Button>(converter, "btnRemove").PerformClick();
+                Assert.Equal(9, list.Items.Count);
                 Thread worker = Field<Thread>(converter, "convertThread");
                 start.PerformClick();
                 PumpUntil(() => !worker.IsAlive);
@@ -104,6 +109,20 @@ namespace PDF2DOC.Tests
                 Assert.Equal("Start Converting Process", start.Text);
                 Assert.True(Field<Button>(converter, "btnSelect").Enabled);
             }
+        }
+
+        [Fact]
+        public void ClosingTheWindowStopsTheConversion()
+        {
+            string[] files = Enumerable.Range(1, 9).Select(n => MakePdf(input, n + ".pdf", 60)).ToArray();
+            ITGPDFConverter converter = prepare(files, "checkTXT");
+            Field<Button>(converter, "btnProcess").PerformClick();
+            PumpUntil(() => Status(converter, 1) == "processing");
+            Thread worker = Field<Thread>(converter, "convertThread");
+            converter.Close();
+
+            Assert.True(converter.IsDisposed);
+            Assert.False(worker.IsAlive);
         }
     }
 }
